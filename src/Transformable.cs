@@ -68,7 +68,12 @@ public class Transformable : MonoBehaviour
         }
         else
         {
-            envMat.SetFloat("Vector1_3CDE126B", 0);
+            if (origin == 1)
+                envMat.SetFloat("Vector1_3CDE126B", 0);
+            else if (origin == 2)
+                envMat.SetFloat("Vector1_A1682D30", 0);
+            else
+                envMat.SetFloat("Vector1_4BB1DF8A", 0);
 
             // The value fades only on frames where it did not change since the last frame, meaning
             // spraying has stopped.

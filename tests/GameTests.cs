@@ -99,4 +99,21 @@ public class GameTests
         level.Play("x1");
         Assert.False(level.spray.isPlaying);
     }
+
+    [Fact]
+    public void StatueFadesBackOrLightsUpWhenFull()
+    {
+        level.Play("Mouse0 yaw=180 x10");
+        level.Play("x25");
+        Assert.Equal(0f, level.statues[0].value);
+
+        level.Play("Mouse0 x55");
+        Assert.Equal(Color.white, level.statues[0].GetComponent<MeshRenderer>().material.color);
+        Assert.Equal(new Color(1f, 0.8f, 0f, 1f), level.Outline(0));
+        level.Play("x25");
+        Assert.InRange(level.Glow(0), 1f, 4f);
+        level.Play("x30");
+        Assert.Equal(5f, level.Glow(0));
+        Assert.Equal(0f, level.Glow(1) + level.Glow(2));
+    }
 }
