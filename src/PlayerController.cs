@@ -34,6 +34,7 @@ public class PlayerController : MonoBehaviour
     [SerializeField]
     private float slideDampForce;
     bool jumping;
+    IEnumerator cayoteTimer;
     float turnSmoothVelocity;
     private Rigidbody rb;
 
@@ -65,7 +66,8 @@ public class PlayerController : MonoBehaviour
         if (jump && contact == true)
         {
             jumping = true;
-            StartCoroutine(cayoteTime());
+            cayoteTimer = cayoteTime();
+            StartCoroutine(cayoteTimer);
         }
     }
 
@@ -142,7 +144,7 @@ public class PlayerController : MonoBehaviour
             {
                 rb.AddForce(Vector3.up * jumpSpeed, ForceMode.Impulse);
                 jumping = false;
-                StopCoroutine(cayoteTime());
+                StopCoroutine(cayoteTimer);
             }
             #endregion
 
@@ -153,7 +155,7 @@ public class PlayerController : MonoBehaviour
                 rb.useGravity = true;
                 StartCoroutine(launchForward(hitNormal));
                 jumping = false;
-                StopCoroutine(cayoteTime());
+                StopCoroutine(cayoteTimer);
                 hasLaunched = true;
             }
             #endregion
@@ -164,7 +166,7 @@ public class PlayerController : MonoBehaviour
                 // slideDampForce divides 2, so a slideDampForce of 1 gives half the jump impulse.
                 rb.AddForce(Vector3.up * jumpSpeed / (2f / slideDampForce), ForceMode.Impulse);
                 jumping = false;
-                StopCoroutine(cayoteTime());
+                StopCoroutine(cayoteTimer);
                 hasLaunched = true;
             }
             #endregion
@@ -175,7 +177,7 @@ public class PlayerController : MonoBehaviour
                 rb.AddForce((Vector3.up + hitNormal).normalized * jumpSpeed, ForceMode.Impulse);
 
                 jumping = false;
-                StopCoroutine(cayoteTime());
+                StopCoroutine(cayoteTimer);
                 hasLaunched = false;
             }
             #endregion

@@ -50,6 +50,14 @@ public class GameTests
         Assert.True(Velocity.y < rising);
         level.Play("x60");
         Assert.Equal(0.5f, Position.y, 3);
+
+        // Hanging from the ledge, a press as the first jump's half second runs out still jumps.
+        level.Play("W yaw=270 x60");
+        level.Play("W Space x24");
+        level.Play("x2");
+        level.Play("Space");
+        level.Play("x1");
+        Assert.True(Velocity.y > 0f);
     }
 
     [Fact]
