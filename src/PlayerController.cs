@@ -291,7 +291,7 @@ public class PlayerController : MonoBehaviour
         // The forward push waits until the player has left the surface, so contact friction does
         // not soak it up.
         yield return new WaitUntil(() => contact == false);
-        rb.AddForce(-hitNormal * jumpSpeed / 5, ForceMode.Impulse);
+        rb.AddForce(-normal * jumpSpeed / 5, ForceMode.Impulse);
     }
 
     void OnCollisionStay(Collision collision)
