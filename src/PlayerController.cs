@@ -59,7 +59,7 @@ public class PlayerController : MonoBehaviour
         rb = transform.GetComponent<Rigidbody>();
         hitNormals = new List<Vector3>();
     }
-    Vector3 prevMove = Vector3.zero;
+    Vector3 prevDirection = Vector3.zero;
     void Update()
     {
         jump = Input.GetKeyDown(KeyCode.Space);
@@ -221,7 +221,7 @@ public class PlayerController : MonoBehaviour
             {
                 // Pushing away from the wall (at least 135 degrees from its normal) with a fresh
                 // full-strength input launches off the ledge.
-                if (Vector3.Angle(move, hitNormal) >= 135 && direction != prevMove && direction.magnitude == 1f)
+                if (Vector3.Angle(move, hitNormal) >= 135 && direction != prevDirection && direction.magnitude == 1f)
                 {
                     rb.AddForce(Vector3.up * jumpSpeed, ForceMode.Impulse);
                     rb.useGravity = true;
@@ -229,7 +229,7 @@ public class PlayerController : MonoBehaviour
                 }
 
                 // Pushing into the wall drops off the ledge by turning gravity back on.
-                if (Vector3.Angle(move, hitNormal) <= 45 && direction != prevMove && direction.magnitude == 1f)
+                if (Vector3.Angle(move, hitNormal) <= 45 && direction != prevDirection && direction.magnitude == 1f)
                 {
                     rb.useGravity = true;
                 }
@@ -260,7 +260,7 @@ public class PlayerController : MonoBehaviour
         // Contacts are gathered again by OnCollisionStay before the next physics step.
         hitNormals = new List<Vector3>();
 
-        prevMove = direction;
+        prevDirection = direction;
     }
 
     bool EdgeDetection(Vector3 normal)
