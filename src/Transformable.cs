@@ -13,7 +13,7 @@ public class Transformable : MonoBehaviour
     [SerializeField]
     private float reverseSpeed;
     public float concentration;
-    float prevFloat = -1f;
+    float prevValue = -1f;
     public bool increase;
     Color clr;
 
@@ -77,7 +77,7 @@ public class Transformable : MonoBehaviour
 
             // The value fades only on frames where it did not change since the last frame, meaning
             // spraying has stopped.
-            if(value == prevFloat)
+            if(value == prevValue)
             {
                 value = Mathf.Max(0, value - reverseSpeed);
             }
@@ -86,11 +86,11 @@ public class Transformable : MonoBehaviour
             {
                 // At zero the stored value is set to -1 so the check never matches and the fade
                 // stays idle.
-                prevFloat = -1f;
+                prevValue = -1f;
             }
             else
             {
-                prevFloat = value;
+                prevValue = value;
             }
         }
     }
